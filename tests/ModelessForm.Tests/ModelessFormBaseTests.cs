@@ -44,6 +44,7 @@ public class ModelessFormBaseTests {
             form.Show(host.Handle, Marshal.GetFunctionPointerForDelegate(callback));
             WaitFor(() => form.Visible);
             Assert.True(form.InvokeRequired);
+            Assert.Equal(ApartmentState.STA, form.Invoke((Func<ApartmentState>)(() => Thread.CurrentThread.GetApartmentState())));
             var origin = (Point)form.Invoke((Func<Point>)(() => form.PointToScreen(Point.Empty)));
             Assert.True(host.RectangleToScreen(host.ClientRectangle).Contains(origin), origin.ToString());
             form.Invoke((Action)(() => form.Notify(7)));
