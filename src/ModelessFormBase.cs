@@ -59,7 +59,7 @@ namespace ModelessForm {
             // Each call starts a new thread, and the caller returns without waiting for the form.
             Thread thread = new Thread(new ParameterizedThreadStart(ModelessLifetimeProc));
             thread.SetApartmentState(ApartmentState.STA);
-            thread.Start((object)parent);
+            thread.Start(parent);
         }
 
         /// <summary>
